@@ -13,19 +13,19 @@ namespace Tests
 	// The TubeCreator window opened through its menu item, repainted and used as the example does.
 	public class TubeCreatorTests : WorkingFolder
 	{
-		protected const string CONFIG = "Assets/TubeCreator/Config.json";
-		protected const string PRESETS = "Assets/TubeCreator/Data/Default.json";
+		internal const string CONFIG = "Assets/TubeCreator/Config.json";
+		internal const string PRESETS = "Assets/TubeCreator/Data/Default.json";
 
-		protected static DFTubeCreator Open()
+		internal static DFTubeCreator Open()
 		{
 			Assert.True(EditorApplication.ExecuteMenuItem(TubeCreatorExample.MENU_ITEM));
 			return (DFTubeCreator)EditorWindow.focusedWindow;
 		}
 
-		protected static GameObject PreviewObject() { return (GameObject)Selection.activeObject; }
-		protected static Mesh Preview() { return PreviewObject().GetComponent<MeshFilter>().sharedMesh; }
+		internal static GameObject PreviewObject() { return (GameObject)Selection.activeObject; }
+		internal static Mesh Preview() { return PreviewObject().GetComponent<MeshFilter>().sharedMesh; }
 
-		protected static string Choose(DFTubeCreator window, string preset)
+		internal static string Choose(DFTubeCreator window, string preset)
 		{
 			EditorHost.Set("Preset", preset);
 			return EditorHost.Draw(window);

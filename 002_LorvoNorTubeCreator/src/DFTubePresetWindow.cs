@@ -73,8 +73,10 @@ namespace LorvoNor.TubeCreator {
 					{
 						Undo.RecordObject(appWindow, "Overwrite Preset");
 						// Overwrites the entry found by name with a fresh copy of the current
-						// shape; the stored name comes from the copied data.
-						appWindow.appPreset.tubeDataList[idx] = appWindow.appData.Get();
+						// shape, which keeps the name the user typed.
+						DFTubeData tubeData = appWindow.appData.Get();
+						tubeData.name = presetName;
+						appWindow.appPreset.tubeDataList[idx] = tubeData;
 						appWindow.appPreset.Save(appWindow.appConfig.presetPath);
 						appWindow.Focus();
 					}
@@ -118,6 +120,7 @@ namespace LorvoNor.TubeCreator {
 
 						// Compares against the names list held in status, which must match
 						// tubeDataList order for idx to point at the right entry.
+						idx = -1;
 						for(int i=0;i<appWindow.appStatus.presetNames.Length;i++)
 						{
 							if(presetName == appWindow.appStatus.presetNames[i])
