@@ -32,7 +32,7 @@ namespace Example
 				EditorHost.Draw(window);
 				string path = "Assets/Prefabs/" + Selection.activeObject.name + ".prefab";
 				Console.WriteLine("== Create: " + path + " selected in the scene as " + Selection.activeObject.name);
-				Print(path, 4);
+				Print(path, 6);
 			}
 			window.Close();
 			Console.WriteLine("== Closed");

@@ -31,7 +31,6 @@ namespace UnityEngine
 		}
 
 		public string text { get { return m_Text; } set { m_Text = value; } }
-		public string tooltip { get { return m_Tooltip; } set { m_Tooltip = value; } }
 	}
 
 	public class GUIStyle
@@ -176,6 +175,8 @@ namespace UnityEngine
 					return f.ToString(CultureInfo.InvariantCulture);
 				case string s:
 					return "\"" + s + "\"";
+				case Object o:
+					return o.name;
 				case AnimationCurve c:
 					return string.Join(" ", c.keys.Select(k => "(" + Format(k.time) + ", " + Format(k.value) + ")")) + " " + c.preWrapMode + "/" + c.postWrapMode;
 				default:

@@ -20,8 +20,6 @@ namespace UnityEngine
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
 		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
 		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
-
-		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y); }
 	}
 
 	public struct Vector3
@@ -202,9 +200,7 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		private static System.Random random = new System.Random();
-
-		public static void InitState(int seed) { random = new System.Random(seed); }
+		private static readonly System.Random random = new System.Random();
 
 		// The maximum is excluded.
 		public static int Range(int min, int max) { return max > min ? random.Next(min, max) : min; }

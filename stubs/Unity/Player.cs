@@ -116,8 +116,8 @@ namespace UnityEngine
 		// other's collider.
 		public static void Collide(GameObject a, GameObject b)
 		{
-			SendContact(a, "OnCollisionEnter", new Collision(a.GetComponent<Collider>(), b.GetComponent<Collider>()));
-			SendContact(b, "OnCollisionEnter", new Collision(b.GetComponent<Collider>(), a.GetComponent<Collider>()));
+			SendContact(a, "OnCollisionEnter", new Collision(b.GetComponent<Collider>()));
+			SendContact(b, "OnCollisionEnter", new Collision(a.GetComponent<Collider>()));
 		}
 
 		// An object entering a trigger: each one's scripts get OnTriggerEnter with the other's
@@ -178,15 +178,14 @@ namespace UnityEngine
 
 	public struct ContactPoint
 	{
-		public Collider thisCollider;
 		public Collider otherCollider;
 	}
 
 	public class Collision
 	{
-		public Collision(Collider self, Collider other)
+		public Collision(Collider other)
 		{
-			contacts = new[] { new ContactPoint { thisCollider = self, otherCollider = other } };
+			contacts = new[] { new ContactPoint { otherCollider = other } };
 		}
 
 		public ContactPoint[] contacts { get; }
