@@ -103,8 +103,8 @@ namespace UnityEngine
 
 		public float Evaluate(float time)
 		{
-			if (m_Curve.Count == 0) {
-				return 0;
+			if (m_Curve.Count < 2) {
+				return m_Curve.Count == 0 ? 0 : m_Curve[0].value;
 			}
 			Keyframe first = m_Curve[0];
 			Keyframe last = m_Curve[m_Curve.Count - 1];
@@ -128,9 +128,6 @@ namespace UnityEngine
 			int k = 1;
 			while (k < m_Curve.Count - 1 && m_Curve[k].time < time) {
 				k++;
-			}
-			if (m_Curve.Count == 1) {
-				return first.value;
 			}
 			Keyframe a = m_Curve[k - 1];
 			Keyframe b = m_Curve[k];
