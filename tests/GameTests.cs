@@ -180,7 +180,7 @@ namespace Tests
 			Assert.Equal(-9.96f, Hit(g, "Terrain"), 3);
 			GameObject mine = GameScenes.Spawn("mine");
 			float before = Health(g);
-			Host.Collide(g.submarine, mine);
+			Host.Collide(g.submarine, mine, 4);
 			Host.Step(FRAME);
 			Assert.True(mine == null);
 			Assert.Equal(-29.96f, Health(g) - before, 3);

@@ -120,6 +120,24 @@ namespace Tests
 		}
 
 		[Fact]
+		public void APresetChosenWithItsFoldoutsClosedKeepsItsBendShiftAndMaterial()
+		{
+			DFTubeCreator window = Open();
+			var red = new Material(Shader.Find("Unlit"));
+			AssetDatabase.AddObjectToAsset(red, "Assets/Red.mat");
+			window.appPreset.tubeDataList.Single(d => d.name == "Loop Slide").materialPath = "Assets/Red.mat";
+			EditorHost.Set("Shape", false);
+			EditorHost.Set("UV", false);
+			Choose(window, "Loop Slide");
+			Vector3[] closed = Preview().vertices;
+			Assert.Same(red, PreviewObject().GetComponent<MeshRenderer>().sharedMaterial);
+			EditorHost.Set("Shape", true);
+			Choose(window, "Tube");
+			Choose(window, "Loop Slide");
+			Assert.Equal(Preview().vertices, closed);
+		}
+
+		[Fact]
 		public void EachBuiltInPresetBuildsAMesh()
 		{
 			DFTubeCreator window = Open();

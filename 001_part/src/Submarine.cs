@@ -131,8 +131,8 @@ public class Submarine : MonoBehaviour
     }
 
     /// <summary>
-    /// Tanks and mines are handled for every contact; a terrain hit stops the loop and is disabled
-    /// for 2 seconds.
+    /// A tank, a mine or a terrain hit is handled once per collision, however many contact points
+    /// it has; a terrain hit is then disabled for 2 seconds.
     /// </summary>
     private void OnCollisionEnter(Collision collision)
     {
@@ -146,6 +146,8 @@ public class Submarine : MonoBehaviour
 
                 clip = Resources.Load("audio/Steam", typeof(AudioClip)) as AudioClip;
                 audioSource.PlayOneShot(clip);
+
+                break;
             }
             if (contact.otherCollider.gameObject.CompareTag("mine"))
             {
@@ -154,6 +156,8 @@ public class Submarine : MonoBehaviour
 
                 clip = Resources.Load("audio/Mine", typeof(AudioClip)) as AudioClip;
                 audioSource.PlayOneShot(clip);
+
+                break;
             }
             
             if (contact.otherCollider.gameObject.CompareTag("Terrain") && hitDamageEnabled)
@@ -172,6 +176,10 @@ public class Submarine : MonoBehaviour
 
     private void decreaseHealth(float damage)
     {
+        // A sunk submarine takes no more damage, so defeat plays and is scheduled once.
+        if (!submarineAlive)
+            return;
+
         submarineHealth -= damage;
         // Death only triggers below zero, so a hit leaving exactly 0 health is not fatal.
         if (submarineHealth < 0)

@@ -452,26 +452,14 @@ namespace LorvoNor.TubeCreator
 					appData.insideCurve = insideCurve;
 					appData.useThickness = useThickness;
 					appData.thickness = thickness;
-					// With thickness on, the inside curve is the outside curve moved by thickness.
-					if (appData.useThickness == true) {
-						LorvoNorUtil.CopyCurve(appData.insideCurve , appData.outsideCurve);
-						LorvoNorUtil.ShiftCurveValue(appData.insideCurve , appData.thickness);
-					}
 					appData.angle = angle;
 
 					appData.bendAngle = bendAngle;
-					bendRad = appData.bendAngle * XMath.AngleToRadRatio;
 					appData.bendDirection = bendDirection;
-					bendDirectionRad = XMath.AngleToRadRatio * appData.bendDirection;
-					sinBendDirection = Mathf.Sin (bendDirectionRad);
-					cosBendDirection = Mathf.Cos (bendDirectionRad);
 
 					appData.twistAngle = twistAngle;
 					appData.shiftMagnitude = shiftMagnitude;
 					appData.shiftDirection = shiftDirection;
-					var shiftDirectionRad = XMath.AngleToRadRatio * appData.shiftDirection;
-					sinShiftDirection = Mathf.Sin(shiftDirectionRad);
-					cosShiftDirection = Mathf.Cos(shiftDirectionRad);
 					appData.shiftCurve = shiftCurve;
 
 					appData.gearSurface = gearSurface;
@@ -485,20 +473,34 @@ namespace LorvoNor.TubeCreator
 					appData.scale = scale;
 				}
 			}
+			// The inside curve, bend and shift are taken from the data every repaint, so a preset
+			// chosen with the Shape foldout closed still gets them. With thickness on, the inside
+			// curve is the outside curve moved by thickness.
+			if (appData.useThickness == true) {
+				LorvoNorUtil.CopyCurve(appData.insideCurve , appData.outsideCurve);
+				LorvoNorUtil.ShiftCurveValue(appData.insideCurve , appData.thickness);
+			}
+			bendRad = appData.bendAngle * XMath.AngleToRadRatio;
+			bendDirectionRad = XMath.AngleToRadRatio * appData.bendDirection;
+			sinBendDirection = Mathf.Sin (bendDirectionRad);
+			cosBendDirection = Mathf.Cos (bendDirectionRad);
+			var shiftDirectionRad = XMath.AngleToRadRatio * appData.shiftDirection;
+			sinShiftDirection = Mathf.Sin(shiftDirectionRad);
+			cosShiftDirection = Mathf.Cos(shiftDirectionRad);
 
+			if (isPresetChanged) {
+				if (appData.materialPath != null && appData.materialPath.Length > 0) {
+					material = (Material)AssetDatabase.LoadAssetAtPath (appData.materialPath , typeof(Material));
+				} else {
+					material = null;
+				}
+			}
 			appStatus.foldoutUV = EditorGUILayout.Foldout (appStatus.foldoutUV , "UV");
 			if (appStatus.foldoutUV) {
 				EditorGUI.indentLevel++;
 				EditorGUI.BeginChangeCheck ();
 				var uvSet = EditorGUILayout.Popup ("UV Set" , appData.uvSet ,
 					UV_NAMES);
-				if (isPresetChanged) {
-					if (appData.materialPath != null && appData.materialPath.Length > 0) {
-						material = (Material)AssetDatabase.LoadAssetAtPath (appData.materialPath , typeof(Material));
-					} else {
-						material = null;
-					}
-				}
 				Material m = (Material)EditorGUILayout.ObjectField("Material" , material , typeof(Material) , true);
 				if (EditorGUI.EndChangeCheck () || isPresetChanged) {
 					if (!isPresetChanged) {
@@ -518,6 +520,14 @@ namespace LorvoNor.TubeCreator
 				EditorGUI.indentLevel--;
 			}
 
+			if (isPresetChanged) {
+				// physicMaterialPath must not be null here, unlike materialPath above.
+				if (appData.physicMaterialPath.Length > 0) {  
+					physicMaterial = (PhysicMaterial)AssetDatabase.LoadAssetAtPath (appData.physicMaterialPath , typeof(PhysicMaterial));
+				} else {
+					physicMaterial = null;
+				}
+			}
 			appStatus.foldoutCollider = EditorGUILayout.Foldout (appStatus.foldoutCollider , "Collider");
 			if (appStatus.foldoutCollider) {
 				EditorGUI.indentLevel++;
@@ -544,14 +554,6 @@ namespace LorvoNor.TubeCreator
 
 				var colliderSize = EditorGUILayout.Popup ("Size" , appData.colliderSize , new string[]{ "Large" , "Medium" , "Small" });
 				var colliderThickness = EditorGUILayout.FloatField ("Thickness" , appData.colliderThickness);
-				if (isPresetChanged) {
-					// physicMaterialPath must not be null here, unlike materialPath above.
-					if (appData.physicMaterialPath.Length > 0) {  
-						physicMaterial = (PhysicMaterial)AssetDatabase.LoadAssetAtPath (appData.physicMaterialPath , typeof(PhysicMaterial));
-					} else {
-						physicMaterial = null;
-					}
-				}
 				PhysicMaterial pm = (PhysicMaterial)EditorGUILayout.ObjectField("PhysicMaterial" , physicMaterial , typeof(PhysicMaterial) , true);
 				if (EditorGUI.EndChangeCheck () || isPresetChanged || isColliderChanged) {
 					if (!isPresetChanged && !isColliderChanged) {
@@ -1350,6 +1352,7 @@ namespace LorvoNor.TubeCreator
 					}
 				}
 			}
+			DestroyImmediate (mesh);
 			mesh = null;
 
 			Mesh newMesh = null;
@@ -1718,7 +1721,7 @@ namespace LorvoNor.TubeCreator
 								var tempRadius4 = tempRadius2;
 								if ((index3 == 0 && (appData.gearSurface & 1) != 0) ||
 									(index3 == 1 && (appData.gearSurface & 2) != 0)) {
-									tempRadius3 *= EvaluateGearMagnitude (gearOutList [i] , height);
+									tempRadius3 *= EvaluateGearMagnitude ((index3 == 0 ? gearOutList : gearInList) [i] , height);
 								}
 								if ((index3 == 1 && (appData.gearSurface & 1) != 0) ||
 									(index3 == 0 && (appData.gearSurface & 2) != 0)) {
@@ -1754,7 +1757,7 @@ namespace LorvoNor.TubeCreator
 									var tempA = 0.5f;
 									if ((index3 == 0 && (appData.gearSurface & 1) != 0) ||
 										(index3 == 1 && (appData.gearSurface & 2) != 0)) {
-										tempA *= EvaluateGearMagnitude (gearOutList [i] , height);
+										tempA *= EvaluateGearMagnitude ((index3 == 0 ? gearOutList : gearInList) [i] , height);
 									}
 									var tempX3 = (tempA * X) + 0.5f;
 									var tempZ3 = (tempA * Z) + 0.5f;
@@ -1956,7 +1959,7 @@ namespace LorvoNor.TubeCreator
 									}
 								}
 								if (flagD != 0) {
-									if (index2 == adjDivisionHeight && flagB != false) {
+									if (index2 == adjHeightInOutList.Count - 1 && flagB != false) {
 										if (haveMeshSurface [2]) {
 											//Difference of normal direction correction
 											AddTriangleN (tempQ2, tempP2, tempQ3, tempT + 3, tempP3, tempT + 2);

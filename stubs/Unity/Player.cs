@@ -113,11 +113,11 @@ namespace UnityEngine
 		}
 
 		// A contact between two objects: each one's scripts get OnCollisionEnter, naming the
-		// other's collider.
-		public static void Collide(GameObject a, GameObject b)
+		// other's collider at each of the contact's points.
+		public static void Collide(GameObject a, GameObject b, int points = 1)
 		{
-			SendContact(a, "OnCollisionEnter", new Collision(b.GetComponent<Collider>()));
-			SendContact(b, "OnCollisionEnter", new Collision(a.GetComponent<Collider>()));
+			SendContact(a, "OnCollisionEnter", new Collision(b.GetComponent<Collider>(), points));
+			SendContact(b, "OnCollisionEnter", new Collision(a.GetComponent<Collider>(), points));
 		}
 
 		// An object entering a trigger: each one's scripts get OnTriggerEnter with the other's
@@ -183,9 +183,9 @@ namespace UnityEngine
 
 	public class Collision
 	{
-		public Collision(Collider other)
+		public Collision(Collider other, int points)
 		{
-			contacts = new[] { new ContactPoint { otherCollider = other } };
+			contacts = Enumerable.Repeat(new ContactPoint { otherCollider = other }, points).ToArray();
 		}
 
 		public ContactPoint[] contacts { get; }
