@@ -480,11 +480,11 @@ namespace LorvoNor.TubeCreator
 				LorvoNorUtil.CopyCurve(appData.insideCurve , appData.outsideCurve);
 				LorvoNorUtil.ShiftCurveValue(appData.insideCurve , appData.thickness);
 			}
-			bendRad = appData.bendAngle * XMath.AngleToRadRatio;
-			bendDirectionRad = XMath.AngleToRadRatio * appData.bendDirection;
+			bendRad = appData.bendAngle * Mathf.Deg2Rad;
+			bendDirectionRad = Mathf.Deg2Rad * appData.bendDirection;
 			sinBendDirection = Mathf.Sin (bendDirectionRad);
 			cosBendDirection = Mathf.Cos (bendDirectionRad);
-			var shiftDirectionRad = XMath.AngleToRadRatio * appData.shiftDirection;
+			var shiftDirectionRad = Mathf.Deg2Rad * appData.shiftDirection;
 			sinShiftDirection = Mathf.Sin(shiftDirectionRad);
 			cosShiftDirection = Mathf.Cos(shiftDirectionRad);
 
@@ -941,7 +941,7 @@ namespace LorvoNor.TubeCreator
 					points.Clear ();
 					for (int i = 0; i < list.Count; i++) {
 						var me = EvaluateGearCurve (list [i]);
-						var angle = list [i] * appData.angle * XMath.AngleToRadRatio;
+						var angle = list [i] * appData.angle * Mathf.Deg2Rad;
 						points.Add (new Vector2 (me * Mathf.Cos (angle) , me * Mathf.Sin (angle)));
 					}
 					for (int i = 1; i < list.Count - 1; i++) {
@@ -1022,12 +1022,12 @@ namespace LorvoNor.TubeCreator
 			cosInAngle = new float[adjSideInList.Count];
 			sinInAngle = new float[adjSideInList.Count];
 			for (int j = 0; j < adjSideOutList.Count; j++) {
-				var t = appData.angle * XMath.AngleToRadRatio;
+				var t = appData.angle * Mathf.Deg2Rad;
 				cosOutAngle [j] = Mathf.Cos (adjSideOutList[j] * t);
 				sinOutAngle [j] = Mathf.Sin (adjSideOutList[j] * t);
 			}
 			for (int j = 0; j < adjSideInList.Count; j++) {
-				var t = appData.angle * XMath.AngleToRadRatio;
+				var t = appData.angle * Mathf.Deg2Rad;
 				cosInAngle [j] = Mathf.Cos (adjSideInList[j] * t);
 				sinInAngle [j] = Mathf.Sin (adjSideInList[j] * t);
 			}
@@ -1212,7 +1212,7 @@ namespace LorvoNor.TubeCreator
 			// returns early when height is not above zero, so this never divides by zero there.
 			float rate = y / appData.height;
 			if (appData.twistAngle != 0.0f) {
-				var tAngle = appData.twistAngle * rate * XMath.AngleToRadRatio;
+				var tAngle = appData.twistAngle * rate * Mathf.Deg2Rad;
 				LorvoNorUtil.Rot2DRef(ref x , ref z , tAngle);
 			}
 			if (appData.bendAngle != 0.0f) {
