@@ -110,7 +110,6 @@ namespace LorvoNor.TubeCreator
 		/// </summary>
 		void OnGUI()
 		{
-			bool isChanged = true;
 			// Entering play mode removes the preview and disables editing; leaving it sets
 			// isEditStart to rebuild the preview.
 			if (EditorApplication.isPlayingOrWillChangePlaymode) {
@@ -136,7 +135,7 @@ namespace LorvoNor.TubeCreator
 
 			scrollPos = EditorGUILayout.BeginScrollView (scrollPos);
 			EditorGUILayout.Space ();
-			EditorGUI.BeginDisabledGroup (appStatus.isPlaying == isChanged);
+			EditorGUI.BeginDisabledGroup (appStatus.isPlaying);
 			if (appStatus.presetNames == null) {
 				appPreset.SetDefaultPreset ();
 				MakeShapeNameList ();
@@ -328,12 +327,12 @@ namespace LorvoNor.TubeCreator
 				EditorGUI.indentLevel--;
 				var useThickness = EditorGUILayout.ToggleLeft ("Use Thickness" , appData.useThickness , GUILayout.Width (100));
 				GUILayout.FlexibleSpace ();
-				EditorGUI.BeginDisabledGroup (appData.useThickness == isChanged);
+				EditorGUI.BeginDisabledGroup (appData.useThickness);
 				var insideCurve = EditorGUILayout.CurveField (appData.insideCurve , Color.green , new Rect (0, 0, 1, 1), GUILayout.Width (50));
 				EditorGUI.EndDisabledGroup ();
 				EditorGUI.indentLevel++;
 				EditorGUILayout.EndHorizontal ();
-				EditorGUI.BeginDisabledGroup (appData.useThickness != isChanged);
+				EditorGUI.BeginDisabledGroup (!appData.useThickness);
 				var thickness = EditorGUILayout.Slider ("Thickness" , appData.thickness , 0 , 1);
 				EditorGUI.EndDisabledGroup ();
 
@@ -543,7 +542,7 @@ namespace LorvoNor.TubeCreator
 				if (appStatus.foldoutColliderDivision) {
 					EditorGUI.indentLevel++;
 					colliderUseMeshDivision = EditorGUILayout.Toggle ("Use Mesh Division" , appData.colliderUseMeshDivision);
-					EditorGUI.BeginDisabledGroup (colliderUseMeshDivision == isChanged);
+					EditorGUI.BeginDisabledGroup (colliderUseMeshDivision);
 					colliderDivisionHeight = EditorGUILayout.IntSlider ("Height", appData.colliderDivisionHeight, 1, appConfig.maxDivisionHeight);
 					colliderDivisionSide = EditorGUILayout.IntSlider ("Side", appData.colliderDivisionSide, 1, appConfig.maxDivisionSide);
 					colliderHeightResolution = EditorGUILayout.Popup ("Height Resolution" , appData.colliderHeightResolution , new string[]{ "1x" , "2x" , "4x" , "8x" });
@@ -748,8 +747,7 @@ namespace LorvoNor.TubeCreator
 				adjHeightInList = new List<float> (adjHeightOutList);
 			} else {
 				var useEvaluate = adjHeightResolution;
-				var useMagnitudeMax = false;
-				useMagnitudeMax = true;
+				var useMagnitudeMax = true;
 				var magnitudeMax = 1.0f;
 				if (appData.gearSurface != 0) {
 					var outer = 1.0f;
@@ -1355,12 +1353,10 @@ namespace LorvoNor.TubeCreator
 			DestroyImmediate (mesh);
 			mesh = null;
 
-			Mesh newMesh = null;
-			newMesh = LorvoNorUtil.GetDuplicationRemovedMesh(vertexList, triangleList, uv, uv2 , appData.uvSet != 0, normals);
+			Mesh newMesh = LorvoNorUtil.GetDuplicationRemovedMesh(vertexList, triangleList, uv, uv2 , appData.uvSet != 0, normals);
 
 			if (newMesh.vertexCount > 0) {
 				newMesh.RecalculateBounds ();
-				var t = newMesh;
 				var t1 = newMesh.vertices [0].y;
 				var t2 = t1;
 				for (int i = 1; i < newMesh.vertices.Length; i++) {
@@ -1481,7 +1477,7 @@ namespace LorvoNor.TubeCreator
 				// 90/360, about 0.196 rad.
 				var rad = (2 * Mathf.PI) / adjDivisionSide;
 				if (!flagA) {
-					rad *= (float)appData.angle / 360;
+					rad *= appData.angle / 360;
 				}
 
 				//Clear the array
