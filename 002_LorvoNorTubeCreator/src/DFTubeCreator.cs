@@ -1411,14 +1411,14 @@ namespace LorvoNor.TubeCreator
 
 			//Fan-shaped variable
 			//When 360 degrees set, One side and two corners of the arc should not be created
-			var flagA = (appData.angle == 360);
-			var flagB = false;
-			// flagB means a 360 degree bend that closes on itself (no shift and equal radius at
-			// both ends): the top ring meets the bottom, so caps are skipped and the last row
+			var isFullCircle = (appData.angle == 360);
+			var isClosedBend = false;
+			// A closed bend is a 360 degree bend that closes on itself (no shift and equal radius
+			// at both ends): the top ring meets the bottom, so caps are skipped and the last row
 			// borrows bottom-row normals.
 			if (appData.bendAngle == 360 && appData.shiftMagnitude == 0.0f && 
 				EvaluateCurve (0.0f) == EvaluateCurve (1.0f)) {
-				flagB = true;
+				isClosedBend = true;
 			}
 
 			//Inside height enabled
@@ -1448,15 +1448,14 @@ namespace LorvoNor.TubeCreator
 					max = 1;
 				}
 			}
-			// With max 2 the loop first runs pass 1 for colliders only (flagD 0), then pass 0 for
+			// With max 2 the loop first runs pass 1 for colliders only, then pass 0 for
 			// the mesh; the mesh pass runs last so its vertex lists are the ones left for
 			// CreateMeshObject.
-			for (int index1 = ((max != 2) ? 0 : 1); index1 >= 0; index1--) {
-				// flagD says this pass builds render triangles and UVs; flagE says it builds
-				// collider boxes.
-				var flagD = (index1 != 0) ? 0 : 1;
-				var flagE = ((max == 1 || index1 == 1) ? 1 : 0);
-				if (index1 == 0) {
+			for (int pass = ((max != 2) ? 0 : 1); pass >= 0; pass--) {
+				// A mesh pass builds render triangles and UVs; a collider pass builds collider boxes.
+				var meshPass = pass == 0;
+				var colliderPass = max == 1 || pass == 1;
+				if (pass == 0) {
 					adjDivisionHeight = appData.divisionHeight;
 					adjDivisionSide = appData.divisionSide;
 					adjHeightResolution = appData.heightResolution;
@@ -1476,7 +1475,7 @@ namespace LorvoNor.TubeCreator
 				// Angle step per side division; for 90 degrees and 8 divisions this is 2*pi/8 *
 				// 90/360, about 0.196 rad.
 				var rad = (2 * Mathf.PI) / adjDivisionSide;
-				if (!flagA) {
+				if (!isFullCircle) {
 					rad *= appData.angle / 360;
 				}
 
@@ -1492,18 +1491,18 @@ namespace LorvoNor.TubeCreator
 
 				//Process outside and inside surfaces separately
 				//Number 0 is the outside, number 1 is the inside
-				for (int index2 = ((!haveSurface [0]) ? 1 : 0); index2 <= ((!haveSurface [1]) ? 0 : 1); index2++) {
-					var flag = false;
-					if (flagD != 0) {
-						if ((haveMeshSurface [0] && index2 == 0) || (haveMeshSurface [1] && index2 == 1)) {
-							flag = true;
+				for (int surface = ((!haveSurface [0]) ? 1 : 0); surface <= ((!haveSurface [1]) ? 0 : 1); surface++) {
+					var makeMesh = false;
+					if (meshPass) {
+						if ((haveMeshSurface [0] && surface == 0) || (haveMeshSurface [1] && surface == 1)) {
+							makeMesh = true;
 						}
 					}
-					var flagC = false;
-					if (flagE != 0) {
-						if ((haveColliderSurface [0] && index2 == 0) || (haveColliderSurface [1] && index2 == 1)) {							
-							flagC = true;
-							if (index2 == 0) {
+					var makeColliders = false;
+					if (colliderPass) {
+						if ((haveColliderSurface [0] && surface == 0) || (haveColliderSurface [1] && surface == 1)) {							
+							makeColliders = true;
+							if (surface == 0) {
 								colliderCurrent = colliderSubRootList [0];
 							} else {
 								colliderCurrent = colliderSubRootList [1];
@@ -1512,10 +1511,10 @@ namespace LorvoNor.TubeCreator
 					}
 					// side[] keeps the first vertex index of each surface grid so later triangles
 					// can point back to its bottom row.
-					side [index2] = vertexList.Count;
+					side [surface] = vertexList.Count;
 					// Start index of this surface's triangles minus one, used as the start for
 					// FlipTriangle.
-					var triangleTemp2 = triangleList.Count - 1;
+					var triangleStart = triangleList.Count - 1;
 
 					//Height
 					for (int j = 0; j <= adjDivisionHeight; j++) {
@@ -1524,7 +1523,7 @@ namespace LorvoNor.TubeCreator
 						//Radius according to the numerical ratio
 						var tRadius = 0.0f;
 
-						if (index2 == 0) {
+						if (surface == 0) {
 							tHeight = adjHeightOutList[j];
 							tRadius = appData.radius * EvaluateCurve(tHeight);
 						} else {						
@@ -1538,7 +1537,7 @@ namespace LorvoNor.TubeCreator
 						for(int i = 0; i <= adjDivisionSide; i++){
 							var tempRadius = tRadius;
 
-							if (index2 == 0) {
+							if (surface == 0) {
 								if ((appData.gearSurface & 1) != 0) {
 									tempRadius *= EvaluateGearMagnitude (gearOutList [i] , tHeight);
 								}
@@ -1551,22 +1550,22 @@ namespace LorvoNor.TubeCreator
 							// The precomputed cos/sin tables match the adjusted side lists, so the
 							// inside and outside may use different angular positions when only one
 							// carries gear teeth.
-							var tempX = tempRadius * ((index2 != 0) ? cosInAngle [i] : cosOutAngle [i]);
-							var tempZ = tempRadius * ((index2 != 0) ? sinInAngle [i] : sinOutAngle [i]);
+							var tempX = tempRadius * ((surface != 0) ? cosInAngle [i] : cosOutAngle [i]);
+							var tempZ = tempRadius * ((surface != 0) ? sinInAngle [i] : sinOutAngle [i]);
 
 							vertexList.Add(GetVertexPosition(tempX , height , tempZ));
-							if (flagD != 0) {
-								var uvSide = ((index2 != 0) ? adjSideInList[i] : adjSideOutList[i]);
+							if (meshPass) {
+								var uvSide = ((surface != 0) ? adjSideInList[i] : adjSideOutList[i]);
 								var tempSide = tHeight;
 								var tempSide2 = uvSide;
-								if (index2 == 1) {
+								if (surface == 1) {
 									// The inside runs in the other direction in u so its texture
 									// is not mirrored when seen from within.
 									uvSide = 1.0f - uvSide;
 								}
 								var uvSide2 = uvSide;
 								var tempSide3 = tempSide;
-								if (index2 == 0) {
+								if (surface == 0) {
 									// In the atlas UV set the outside takes u 0..0.25, the inside
 									// 0.25..0.5 and height the top quarter (v 0.75..1); the caps
 									// use other quarters below.
@@ -1584,148 +1583,148 @@ namespace LorvoNor.TubeCreator
 						}
 					}
 
-					var tempQI = side[index2];
-					var tempQO = tempQI + 1;
-					var tempPI = tempQI + sideCount;
-					var tempPO = tempPI + 1;
+					var downLeft = side[surface];
+					var downRight = downLeft + 1;
+					var upLeft = downLeft + sideCount;
+					var upRight = upLeft + 1;
 
 					for(int j = 0; j < adjDivisionHeight; j++){
 						// The last quad of each row is handled separately below so that full
 						// circles can close the seam.
 						for(int i = 0; i < adjDivisionSide - 1; i ++){
-							if (flagC == true) {
-								MakeColliderObject (tempQI, tempQO, tempPI, tempPO);
+							if (makeColliders == true) {
+								MakeColliderObject (downLeft, downRight, upLeft, upRight);
 							}
-							if (flag) {
+							if (makeMesh) {
 								// On the top row of a self-closing bend, normals are taken from
 								// bottom-row vertices so shading across the joint is continuous.
-								if(flagB && j == adjDivisionHeight - 1){
+								if(isClosedBend && j == adjDivisionHeight - 1){
 									// A negative twist reverses the diagonal used to split each
 									// quad, which keeps the split along the twisted direction.
 									if(appData.twistAngle < 0) {								
 										//Difference of normal direction correction
-										AddTriangleN(tempQI , tempPI , tempPO , tempQI , side[index2] + i, side[index2] + 1 + i);
-										AddTriangleN(tempQO , tempQI , tempPO , tempQO , tempQI , side[index2] + 1 + i);
+										AddTriangleN(downLeft , upLeft , upRight , downLeft , side[surface] + i, side[surface] + 1 + i);
+										AddTriangleN(downRight , downLeft , upRight , downRight , downLeft , side[surface] + 1 + i);
 									}else{
 										//Difference of normal direction correction
-										AddTriangleN(tempPI , tempPO , tempQO , side[index2] + i , side[index2] + 1 + i , tempQO);
-										AddTriangleN(tempQO , tempQI , tempPI , tempQO , tempQI , side[index2] + i);
+										AddTriangleN(upLeft , upRight , downRight , side[surface] + i , side[surface] + 1 + i , downRight);
+										AddTriangleN(downRight , downLeft , upLeft , downRight , downLeft , side[surface] + i);
 									}
 								}else{
 									if(appData.twistAngle < 0){
-										AddTriangle(tempQI , tempPI , tempPO);
-										AddTriangle(tempQO , tempQI , tempPO);
+										AddTriangle(downLeft , upLeft , upRight);
+										AddTriangle(downRight , downLeft , upRight);
 									}else{
-										AddTriangle(tempPI , tempPO , tempQO);
-										AddTriangle(tempQO , tempQI , tempPI);
+										AddTriangle(upLeft , upRight , downRight);
+										AddTriangle(downRight , downLeft , upLeft);
 									}
 								}
 							}
 
-							tempPI++;
-							tempPO++;
-							tempQO++;
-							tempQI++;
+							upLeft++;
+							upRight++;
+							downRight++;
+							downLeft++;
 						}
 
-						if (flagC == true) {
-							MakeColliderObject (tempQI, tempQO, tempPI, tempPO);
+						if (makeColliders == true) {
+							MakeColliderObject (downLeft, downRight, upLeft, upRight);
 						}
-						if (flag) {
+						if (makeMesh) {
 							// Full circle: the seam quad takes normals from the first column of
-							// the same rows (side[index2] + j * sideCount), hiding the shading
+							// the same rows (side[surface] + j * sideCount), hiding the shading
 							// seam.
-							if(flagA){
+							if(isFullCircle){
 								if(appData.twistAngle < 0){
 									//Difference of normal direction correction
-									AddTriangleN(tempQI , tempPI , tempPO , tempQI , tempPI , side[index2] + (j + 1) * sideCount);
-									AddTriangleN(tempQO , tempQI , tempPO , side[index2] + j * sideCount , tempQI , side[index2] + (j + 1) * sideCount);
+									AddTriangleN(downLeft , upLeft , upRight , downLeft , upLeft , side[surface] + (j + 1) * sideCount);
+									AddTriangleN(downRight , downLeft , upRight , side[surface] + j * sideCount , downLeft , side[surface] + (j + 1) * sideCount);
 								}else{
 									//Difference of normal direction correction
-									AddTriangleN(tempPI , tempPO , tempQO , tempPI , side[index2] + (j + 1) * sideCount , side[index2] + j * sideCount);
-									AddTriangleN(tempQO , tempQI , tempPI , side[index2] + j * sideCount , tempQI , tempPI);
+									AddTriangleN(upLeft , upRight , downRight , upLeft , side[surface] + (j + 1) * sideCount , side[surface] + j * sideCount);
+									AddTriangleN(downRight , downLeft , upLeft , side[surface] + j * sideCount , downLeft , upLeft);
 								}
 							}else{
 								if(appData.twistAngle < 0){
-									AddTriangle(tempQI , tempPI , tempPO);
-									AddTriangle(tempQO , tempQI , tempPO);
+									AddTriangle(downLeft , upLeft , upRight);
+									AddTriangle(downRight , downLeft , upRight);
 								}else{
-									AddTriangle(tempPI , tempPO , tempQO);
-									AddTriangle(tempQO , tempQI , tempPI);
+									AddTriangle(upLeft , upRight , downRight);
+									AddTriangle(downRight , downLeft , upLeft);
 								}
 							}
 						}
 
-						tempQI += 2;
-						tempQO += 2;
-						tempPI += 2;
-						tempPO += 2;
+						downLeft += 2;
+						downRight += 2;
+						upLeft += 2;
+						upRight += 2;
 					}
 
 					//Reverse of the inside surface
-					if (flag && index2 > 0) {
-						FlipTriangle (triangleTemp2, triangleList.Count - 1);
+					if (makeMesh && surface > 0) {
+						FlipTriangle (triangleStart, triangleList.Count - 1);
 					}
 				}
 
 				//Bottom and top
-				if(!flagB){
-					for(int index2 = 0;index2 <= 1;index2++){
-						// Each end gets one cap ring, plus a second inner cap (index3 1) when the
+				if(!isClosedBend){
+					for(int end = 0;end <= 1;end++){
+						// Each end gets one cap ring, plus a second inner cap (cap 1) when the
 						// inside height is cut short at that end.
-						for (int index = (index2 == 0 && enableInMin || index2 != 0 && enableInMax) ? 2 : 1, index3 = 0; index3 < index; index3++) {
-							var flag = false;
-							if (flagD != 0) {
-								if ((haveMeshSurface [4] && index2 == 0 && index3 == 0) || (haveMeshSurface [5] && index2 == 1 && index3 == 0) ||
-									(haveMeshSurface [6] && index2 == 0 && index3 == 1) || (haveMeshSurface [7] && index2 == 1 && index3 == 1)) {
-									flag = true;
+						for (int capCount = (end == 0 && enableInMin || end != 0 && enableInMax) ? 2 : 1, cap = 0; cap < capCount; cap++) {
+							var makeMesh = false;
+							if (meshPass) {
+								if ((haveMeshSurface [4] && end == 0 && cap == 0) || (haveMeshSurface [5] && end == 1 && cap == 0) ||
+									(haveMeshSurface [6] && end == 0 && cap == 1) || (haveMeshSurface [7] && end == 1 && cap == 1)) {
+									makeMesh = true;
 								}
 							}
-							var flagC = false;
-							if (flagE != 0) {
-								if ((haveColliderSurface [4] && index2 == 0 && index3 == 0) || (haveColliderSurface [5] && index2 == 1 && index3 == 0) ||
-									(haveColliderSurface [6] && index2 == 0 && index3 == 1) || (haveColliderSurface [7] && index2 == 1 && index3 == 1)) {
-									flagC = true;
-									colliderCurrent = colliderSubRootList [4 + index2 + (index3 * 2)];
+							var makeColliders = false;
+							if (colliderPass) {
+								if ((haveColliderSurface [4] && end == 0 && cap == 0) || (haveColliderSurface [5] && end == 1 && cap == 0) ||
+									(haveColliderSurface [6] && end == 0 && cap == 1) || (haveColliderSurface [7] && end == 1 && cap == 1)) {
+									makeColliders = true;
+									colliderCurrent = colliderSubRootList [4 + end + (cap * 2)];
 								}
 							}
 							var sideStart = vertexList.Count;
-							// index3 0 is the outer cap at height 0 or 1; index3 1 is the cap
+							// Cap 0 is the outer cap at height 0 or 1; cap 1 is the cap
 							// closing the inside at insideHeightMin or insideHeightMax.
-							var height = (float)index2;
-							if (index3 == 1) {
-								if (index2 == 0) {
+							var height = (float)end;
+							if (cap == 1) {
+								if (end == 0) {
 									height = inHeightMin;
-								} else if (index2 == 1) {
+								} else if (end == 1) {
 									height = inHeightMax;
 								}
 							}
 							var height2 = height * appData.height;
-							var tempRadius = appData.radius * EvaluateCurve (index2);
-							var tempRadius2 = appData.radius * EvaluateInsideCurve (index2 != 0 ? 1.0f : 0.0f);
-							if (index3 == 1) {
+							var tempRadius = appData.radius * EvaluateCurve (end);
+							var tempRadius2 = appData.radius * EvaluateInsideCurve (end != 0 ? 1.0f : 0.0f);
+							if (cap == 1) {
 								// An inner cap runs from the inside radius at that height to the
 								// centre; an outer cap whose end also has an inner cap is solid,
 								// also down to the centre.
 								tempRadius = appData.radius * EvaluateInsideCurve (height);
 								tempRadius2 = 0.0f;
-							} else if(index == 2){
+							} else if(capCount == 2){
 								tempRadius2 = 0.0f;
 							}
 							for (int i = 0; i <= adjDivisionSide; i++) {
 								var tempRadius3 = tempRadius;
 								var tempRadius4 = tempRadius2;
-								if ((index3 == 0 && (appData.gearSurface & 1) != 0) ||
-									(index3 == 1 && (appData.gearSurface & 2) != 0)) {
-									tempRadius3 *= EvaluateGearMagnitude ((index3 == 0 ? gearOutList : gearInList) [i] , height);
+								if ((cap == 0 && (appData.gearSurface & 1) != 0) ||
+									(cap == 1 && (appData.gearSurface & 2) != 0)) {
+									tempRadius3 *= EvaluateGearMagnitude ((cap == 0 ? gearOutList : gearInList) [i] , height);
 								}
-								if ((index3 == 1 && (appData.gearSurface & 1) != 0) ||
-									(index3 == 0 && (appData.gearSurface & 2) != 0)) {
+								if ((cap == 1 && (appData.gearSurface & 1) != 0) ||
+									(cap == 0 && (appData.gearSurface & 2) != 0)) {
 									tempRadius4 *= EvaluateGearMagnitude (gearInList [i] , height);
 								}
 								var X = 0.0f;
 								var Z = 0.0f;
-								if (index3 == 0) {
+								if (cap == 0) {
 									X = cosOutAngle [i];
 									Z = sinOutAngle [i];
 								} else {
@@ -1736,7 +1735,7 @@ namespace LorvoNor.TubeCreator
 								var tempZ = tempRadius3 * Z;
 								var X2 = 0.0f;
 								var Z2 = 0.0f;
-								if (index3 != 0) {
+								if (cap != 0) {
 									X2 = cosOutAngle [i];
 									Z2 = sinOutAngle [i];
 								} else {
@@ -1749,11 +1748,11 @@ namespace LorvoNor.TubeCreator
 								// Cap vertices are interleaved in pairs (outer edge, inner edge),
 								// so quad i uses sideStart + 2i through + 3.
 								vertexList.Add (GetVertexPosition (tempX2 , height2 , tempZ2));
-								if (flagD != 0) {
+								if (meshPass) {
 									var tempA = 0.5f;
-									if ((index3 == 0 && (appData.gearSurface & 1) != 0) ||
-										(index3 == 1 && (appData.gearSurface & 2) != 0)) {
-										tempA *= EvaluateGearMagnitude ((index3 == 0 ? gearOutList : gearInList) [i] , height);
+									if ((cap == 0 && (appData.gearSurface & 1) != 0) ||
+										(cap == 1 && (appData.gearSurface & 2) != 0)) {
+										tempA *= EvaluateGearMagnitude ((cap == 0 ? gearOutList : gearInList) [i] , height);
 									}
 									var tempX3 = (tempA * X) + 0.5f;
 									var tempZ3 = (tempA * Z) + 0.5f;
@@ -1765,8 +1764,8 @@ namespace LorvoNor.TubeCreator
 									// by zero.
 									if (tempRadius > 0.0f) {
 										var tempA2 = tempRadius2 / tempRadius / 2.0f;
-										if ((index3 == 1 && (appData.gearSurface & 1) != 0) ||
-											(index3 == 0 && (appData.gearSurface & 2) != 0)) {
+										if ((cap == 1 && (appData.gearSurface & 1) != 0) ||
+											(cap == 0 && (appData.gearSurface & 2) != 0)) {
 											tempA2 *= gearInList [i];
 										}
 										tempX4 = (tempA2 * X2) + 0.5f;
@@ -1775,7 +1774,7 @@ namespace LorvoNor.TubeCreator
 
 									var tempUVX1 = tempX3;
 									var tempUVX2 = tempX4;
-									if ((index2 == 0 && index3 == 0) || (index2 != 0 && index3 == 1)) {
+									if ((end == 0 && cap == 0) || (end != 0 && cap == 1)) {
 										tempX3 = 1.0f - tempX3;
 										tempX4 = 1.0f - tempX4;
 									}
@@ -1792,11 +1791,11 @@ namespace LorvoNor.TubeCreator
 									uv11 = (uv11 / 4.0f) + 0.5f;
 									uv22 = (uv22 / 4.0f) + 0.5f;
 
-									if (index3 == 1) {
+									if (cap == 1) {
 										uv1 += 0.5f;
 										uvTemp2 += 0.5f;
 									}
-									if (index2 == 1) {
+									if (end == 1) {
 										uv1 += 0.25f;
 										uvTemp2 += 0.25f;
 									}
@@ -1811,34 +1810,34 @@ namespace LorvoNor.TubeCreator
 									uv2.Add(GetUvPosition(tempX4 , tempZ4));
 								}
 							}
-							var triangleTemp20 = triangleList.Count - 1;
+							var triangleStart = triangleList.Count - 1;
 							// With a full circle one step is left for the wrap below, which joins
 							// the last pair to sideStart.
-							for (int i = 0; i < adjDivisionSide - ((!flagA) ? 0 : 1); i++) {
-								var tempPo = sideStart + (i << 1);
-								if (flagC == true) {
-									MakeColliderObject (tempPo , tempPo + 1 , tempPo + 2 , tempPo + 3);
+							for (int i = 0; i < adjDivisionSide - ((!isFullCircle) ? 0 : 1); i++) {
+								var quad = sideStart + (i << 1);
+								if (makeColliders == true) {
+									MakeColliderObject (quad , quad + 1 , quad + 2 , quad + 3);
 								}
-								if (flag == true) {
-									AddTriangle (tempPo, tempPo + 2, tempPo + 1);
-									AddTriangle (tempPo + 1, tempPo + 2, tempPo + 3);
-								}
-							}
-							if (flagA) {
-								var tempPo = sideStart + ((adjDivisionSide - 1) << 1);
-								if (flagC == true) {
-									MakeColliderObject (tempPo , tempPo + 1 , tempPo + 2 , tempPo + 3);
-								}
-								if (flag == true) {
-									AddTriangle (tempPo, sideStart, tempPo + 1);
-									AddTriangle (tempPo + 1, sideStart, sideStart + 1);
+								if (makeMesh == true) {
+									AddTriangle (quad, quad + 2, quad + 1);
+									AddTriangle (quad + 1, quad + 2, quad + 3);
 								}
 							}
-							if (flag == true) {
+							if (isFullCircle) {
+								var quad = sideStart + ((adjDivisionSide - 1) << 1);
+								if (makeColliders == true) {
+									MakeColliderObject (quad , quad + 1 , quad + 2 , quad + 3);
+								}
+								if (makeMesh == true) {
+									AddTriangle (quad, sideStart, quad + 1);
+									AddTriangle (quad + 1, sideStart, sideStart + 1);
+								}
+							}
+							if (makeMesh == true) {
 								// The top outer cap and bottom inner cap face the other way, so
 								// their triangles are reversed.
-								if ((index2 != 0 && index3 == 0) || (index2 == 0 && index3 == 1)) {
-									FlipTriangle (triangleTemp20, triangleList.Count - 1);
+								if ((end != 0 && cap == 0) || (end == 0 && cap == 1)) {
+									FlipTriangle (triangleStart, triangleList.Count - 1);
 								}
 							}
 						}
@@ -1846,21 +1845,21 @@ namespace LorvoNor.TubeCreator
 				}
 
 				//Widthwise
-				if (!flagA) {
+				if (!isFullCircle) {
 					//Added processing because the width of the sides is sometimes not clear by the length ratio 
 					if (haveSurface [2] || haveSurface [3]) {
-						// tempT is the first vertex of the section faces and is used to borrow
-						// bottom normals when a 360 degree bend closes.
-						var tempT = vertexList.Count;
+						// The first vertex of the section faces, used to borrow bottom normals when a
+						// 360 degree bend closes.
+						var sectionStart = vertexList.Count;
 						// Section faces use the union of outside and inside heights so both edges
 						// of the cut meet every ring vertex.
-						for (int index2 = 0; index2 < adjHeightInOutList.Count; index2++) {
-							var tempHeight = adjHeightInOutList [index2];
+						for (int row = 0; row < adjHeightInOutList.Count; row++) {
+							var tempHeight = adjHeightInOutList [row];
 							// The linear evaluators give the radius along the actual straight mesh
 							// edges between rows, not along the curve, so the section faces meet
 							// the surface without gaps.
-							var tempR = appData.radius * EvaluateCurveLinear(adjHeightInOutList[index2], adjHeightOutList);
-							var tempR2 = appData.radius * EvaluateInsideCurveLinear(adjHeightInOutList[index2], adjHeightInList);
+							var tempR = appData.radius * EvaluateCurveLinear(adjHeightInOutList[row], adjHeightOutList);
+							var tempR2 = appData.radius * EvaluateInsideCurveLinear(adjHeightInOutList[row], adjHeightInList);
 
 							// i takes only 0 and adjDivisionSide: the start and end cut of an open
 							// arc.
@@ -1888,7 +1887,7 @@ namespace LorvoNor.TubeCreator
 								var tempZ2 = tempR4 * tempSINC;
 								vertexList.Add (GetVertexPosition (tempX , tempH , tempZ));
 								vertexList.Add (GetVertexPosition (tempX2 , tempH , tempZ2));
-								if (flagD != 0) {
+								if (meshPass) {
 									// tt is the largest outer radius along the height; section u
 									// is scaled by it so the widest row fills 0..1.
 									var tt = 0.0f;
@@ -1919,7 +1918,7 @@ namespace LorvoNor.TubeCreator
 											}
 										}
 									}
-									var tempU = (adjHeightInOutList [index2]);
+									var tempU = (adjHeightInOutList [row]);
 									uv2.Add (GetUvPosition (tempS , tempU));
 									uv2.Add (GetUvPosition (tempT2 , tempU));
 									if (appData.uvSet == 0) {
@@ -1934,7 +1933,7 @@ namespace LorvoNor.TubeCreator
 							// From the second height on, each step has added 4 vertices: (outer,
 							// inner) at i 0, then at i end. The last 8 make the left quad (offsets
 							// 3/2 and 7/6) and the right quad (4/1 and 8/5).
-							if (index2 > 0) {
+							if (row > 0) {
 								var tempQ1 = vertexList.Count;
 								var tempQ2 = tempQ1 - 1;
 								var tempQ3 = tempQ1 - 2;
@@ -1944,7 +1943,7 @@ namespace LorvoNor.TubeCreator
 								var tempP3 = tempQ1 - 6;
 								var tempP4 = tempQ1 - 7;
 								var tempP5 = tempQ1 - 8;
-								if (flagE != 0) {
+								if (colliderPass) {
 									if (haveColliderSurface [2]) {
 										colliderCurrent = colliderSubRootList [2];
 										MakeColliderObject (tempQ3, tempQ2, tempP3, tempP2);
@@ -1954,17 +1953,17 @@ namespace LorvoNor.TubeCreator
 										MakeColliderObject (tempQ4, tempP1, tempP4, tempP5);
 									}
 								}
-								if (flagD != 0) {
-									if (index2 == adjHeightInOutList.Count - 1 && flagB != false) {
+								if (meshPass) {
+									if (row == adjHeightInOutList.Count - 1 && isClosedBend) {
 										if (haveMeshSurface [2]) {
 											//Difference of normal direction correction
-											AddTriangleN (tempQ2, tempP2, tempQ3, tempT + 3, tempP3, tempT + 2);
-											AddTriangleN (tempQ3, tempP2, tempP3, tempT + 3, tempP2, tempP3);
+											AddTriangleN (tempQ2, tempP2, tempQ3, sectionStart + 3, tempP3, sectionStart + 2);
+											AddTriangleN (tempQ3, tempP2, tempP3, sectionStart + 3, tempP2, tempP3);
 										}
 										if (haveMeshSurface [3]) {
 											//Difference of normal direction correction
-											AddTriangleN (tempQ4, tempP1, tempP4, tempT + 1, tempT, tempP5);
-											AddTriangleN (tempP1, tempP5, tempP4, tempT + 1, tempP5, tempP4);
+											AddTriangleN (tempQ4, tempP1, tempP4, sectionStart + 1, sectionStart, tempP5);
+											AddTriangleN (tempP1, tempP5, tempP4, sectionStart + 1, tempP5, tempP4);
 										}
 									} else {
 										if (haveMeshSurface [2]) {
