@@ -931,31 +931,31 @@ namespace LorvoNor.TubeCreator
 				}
 				var values = new List<int>();
 				var points = new List<Vector2>();
-				var t2 = new List<float>();
+				var gearValues = new List<float>();
 				var c = 1;
 				while (list.Count > (unitCount + 1)) {
 					values.Clear ();
 					values.Add (0);
 					points.Clear ();
 					for (int i = 0; i < list.Count; i++) {
-						var me = EvaluateGearCurve (list [i]);
+						var gear = EvaluateGearCurve (list [i]);
 						var angle = list [i] * appData.angle * Mathf.Deg2Rad;
-						points.Add (new Vector2 (me * Mathf.Cos (angle) , me * Mathf.Sin (angle)));
+						points.Add (new Vector2 (gear * Mathf.Cos (angle) , gear * Mathf.Sin (angle)));
 					}
 					for (int i = 1; i < list.Count - 1; i++) {
 						var vz1 = (points [i] - points [i - 1]).magnitude;
 						var vz2 = (points [i + 1] - points [i]).magnitude;
 						var p = vz1 + vz2;
-						var height = Mathf.RoundToInt (Mathf.Abs ((((points [i - 1] * vz2) + (points [i + 1] * vz1)) / p - points [i]).magnitude * 2500.0f));
-						values.Add (height);
+						var value = Mathf.RoundToInt (Mathf.Abs ((((points [i - 1] * vz2) + (points [i + 1] * vz1)) / p - points [i]).magnitude * 2500.0f));
+						values.Add (value);
 					}
 					var c2 = 1;
-					var height2 = values[1];
+					var min = values[1];
 					for (int i = 2; i < values.Count; i++) {
-						if (values[i] < height2) {
-							height2 = values[i];
+						if (values[i] < min) {
+							min = values[i];
 							c2 = 1;
-						} else if (values[i] == height2) {
+						} else if (values[i] == min) {
 							c2++;
 						}
 					}
@@ -963,7 +963,7 @@ namespace LorvoNor.TubeCreator
 					// the tooth profile is thinned evenly from both sides.
 					if (c == 1) {
 						for (int i = values.Count - 1; i >= 1; i--) {
-							if (values [i] == height2) {
+							if (values [i] == min) {
 								list.RemoveAt (i);
 								break;
 							}
@@ -971,7 +971,7 @@ namespace LorvoNor.TubeCreator
 						c = 0;
 					} else {
 						for (int i = 1; i <= values.Count - 1; i++) {
-							if (values [i] == height2) {
+							if (values [i] == min) {
 								list.RemoveAt (i);
 								break;
 							}
@@ -982,20 +982,20 @@ namespace LorvoNor.TubeCreator
 				// The tooth end is dropped because it equals the next tooth's start; 1.0 is added
 				// back once after all teeth are copied.
 				list.RemoveAt (list.Count - 1);
-				var temp = list.Count;
+				var columnsPerTooth = list.Count;
 				for (int j = 0; j < appData.gearTeeth; j++) {
-					for (int i = 0; i < temp; i++) {
-						t2.Add (EvaluateGearCurve (list [i]));
+					for (int i = 0; i < columnsPerTooth; i++) {
+						gearValues.Add (EvaluateGearCurve (list [i]));
 					}
 				}
 				for (int j = 1; j < appData.gearTeeth; j++) {
 					var adder = (float)j / (float)appData.gearTeeth;
-					for (int i = 0; i < temp; i++) {
+					for (int i = 0; i < columnsPerTooth; i++) {
 						list.Add (adder + list [i]);
 					}
 				}
 				list.Add (1.0f);
-				t2.Add (EvaluateGearCurve (1.0f));
+				gearValues.Add (EvaluateGearCurve (1.0f));
 				adjDivisionSide = list.Count - 1;
 				for (int i = 0; i < adjDivisionSide + 1; i++) {
 					var t = ((float)i / adjDivisionSide);
@@ -1008,11 +1008,11 @@ namespace LorvoNor.TubeCreator
 				// keeps an even spread of the same count, so the row lengths match.
 				if ((appData.gearSurface & 1) != 0) {
 					adjSideOutList = new List<float> (list);
-					gearOutList = new List<float> (t2);
+					gearOutList = new List<float> (gearValues);
 				}
 				if ((appData.gearSurface & 2) != 0) {
 					adjSideInList = new List<float> (list);
-					gearInList = new List<float> (t2);
+					gearInList = new List<float> (gearValues);
 				}
 			}
 			cosOutAngle = new float[adjSideOutList.Count];
@@ -1051,27 +1051,27 @@ namespace LorvoNor.TubeCreator
 		/// </summary>
 		private float EvaluateCurveLinear(float pos , List<float> list)
 		{
-			float t2 = 0.0f;
+			float value = 0.0f;
 			if (list.Contains (pos)) {
-				t2 = appData.outsideCurve.Evaluate (pos);
+				value = appData.outsideCurve.Evaluate (pos);
 			} else {
-				var t = 0.0f;
-				var t1 = 0.0f;
+				var lower = 0.0f;
+				var upper = 0.0f;
 				for (int j = 1; j < list.Count; j++) {
 					if (list [j - 1] < pos && list [j] > pos) {
-						t = list [j - 1];
-						t1 = list [j];
+						lower = list [j - 1];
+						upper = list [j];
 						break;
 					}
 				}
-				var t3 = pos - t;
-				var t4 = t1 - pos;
-				t2 = ((appData.outsideCurve.Evaluate(t) * t4) + (appData.outsideCurve.Evaluate(t1) * t3)) / (t3 + t4);
+				var fromLower = pos - lower;
+				var toUpper = upper - pos;
+				value = ((appData.outsideCurve.Evaluate(lower) * toUpper) + (appData.outsideCurve.Evaluate(upper) * fromLower)) / (fromLower + toUpper);
 			}
-			if (t2 < 0) {
-				t2 = 0;
+			if (value < 0) {
+				value = 0;
 			}
-			return (t2);
+			return (value);
 		}
 
 		private float EvaluateInsideCurve(float pos)
@@ -1085,29 +1085,29 @@ namespace LorvoNor.TubeCreator
 
 		private float EvaluateInsideCurveLinear(float pos , List<float> list)
 		{
-			float t2 = 0.0f;
+			float value = 0.0f;
 			if (list.Contains (pos)) {
-				t2 = EvaluateInsideCurve (pos);
+				value = EvaluateInsideCurve (pos);
 			} else {
-				var t = 0.0f;
-				var t1 = 0.0f;
+				var lower = 0.0f;
+				var upper = 0.0f;
 				for (int j = 1; j < list.Count; j++) {
 					if (list [j - 1] < pos && list [j] > pos) {
-						t = list [j - 1];
-						t1 = list [j];
+						lower = list [j - 1];
+						upper = list [j];
 						break;
 					}
 				}
-				var t3 = pos - t;
-				var t4 = t1 - pos;
-				var t5 = EvaluateInsideCurve (t);
-				var t6 = EvaluateInsideCurve (t1);
-				t2 = ((t5 * t4) + (t6 * t3)) / (t3 + t4);
+				var fromLower = pos - lower;
+				var toUpper = upper - pos;
+				var lowerValue = EvaluateInsideCurve (lower);
+				var upperValue = EvaluateInsideCurve (upper);
+				value = ((lowerValue * toUpper) + (upperValue * fromLower)) / (fromLower + toUpper);
 			}
-			if (t2 < 0) {
-				t2 = 0;
+			if (value < 0) {
+				value = 0;
 			}
-			return (t2);
+			return (value);
 		}
 
 		/// <summary>
@@ -1357,18 +1357,18 @@ namespace LorvoNor.TubeCreator
 
 			if (newMesh.vertexCount > 0) {
 				newMesh.RecalculateBounds ();
-				var t1 = newMesh.vertices [0].y;
-				var t2 = t1;
+				var minY = newMesh.vertices [0].y;
+				var maxY = minY;
 				for (int i = 1; i < newMesh.vertices.Length; i++) {
-					if (newMesh.vertices [i].y > t2) {
-						t2 = newMesh.vertices [i].y;
-					} else if (newMesh.vertices [i].y < t1) {
-						t1 = newMesh.vertices [i].y;
+					if (newMesh.vertices [i].y > maxY) {
+						maxY = newMesh.vertices [i].y;
+					} else if (newMesh.vertices [i].y < minY) {
+						minY = newMesh.vertices [i].y;
 					}
 				}
 				// meshCenterY is used to place a new preview lower in the view so that taller
 				// shapes stay centred.
-				meshCenterY = (t1 + t2) / 2.0f;
+				meshCenterY = (minY + maxY) / 2.0f;
 			}
 
 			// uv2 is not cleared here; CreateMesh clears all lists before each pass.
