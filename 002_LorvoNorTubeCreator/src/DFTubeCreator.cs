@@ -1556,29 +1556,29 @@ namespace LorvoNor.TubeCreator
 							vertexList.Add(GetVertexPosition(tempX , height , tempZ));
 							if (meshPass) {
 								var uvSide = ((surface != 0) ? adjSideInList[i] : adjSideOutList[i]);
-								var tempSide = tHeight;
-								var tempSide2 = uvSide;
+								var uvHeight = tHeight;
+								var unmirroredSide = uvSide;
 								if (surface == 1) {
 									// The inside runs in the other direction in u so its texture
 									// is not mirrored when seen from within.
 									uvSide = 1.0f - uvSide;
 								}
-								var uvSide2 = uvSide;
-								var tempSide3 = tempSide;
+								var atlasSide = uvSide;
+								var atlasHeight = uvHeight;
 								if (surface == 0) {
 									// In the atlas UV set the outside takes u 0..0.25, the inside
 									// 0.25..0.5 and height the top quarter (v 0.75..1); the caps
 									// use other quarters below.
-									uvSide2 /= 4.0f;
+									atlasSide /= 4.0f;
 								} else {
-									uvSide2 =  (uvSide2 / 4.0f) + 0.25f;
+									atlasSide =  (atlasSide / 4.0f) + 0.25f;
 								}
-								tempSide3 = (tempSide3 / 4.0f) + 0.75f;
-								uv.Add(GetUvPosition(uvSide2 , tempSide3));
+								atlasHeight = (atlasHeight / 4.0f) + 0.75f;
+								uv.Add(GetUvPosition(atlasSide , atlasHeight));
 								if (appData.uvSet == 2) {
-									uvSide = tempSide2;
+									uvSide = unmirroredSide;
 								}
-								uv2.Add(GetUvPosition(uvSide , tempSide));
+								uv2.Add(GetUvPosition(uvSide , uvHeight));
 							}
 						}
 					}
@@ -1749,65 +1749,65 @@ namespace LorvoNor.TubeCreator
 								// so quad i uses sideStart + 2i through + 3.
 								vertexList.Add (GetVertexPosition (tempX2 , height2 , tempZ2));
 								if (meshPass) {
-									var tempA = 0.5f;
+									var outerScale = 0.5f;
 									if ((cap == 0 && (appData.gearSurface & 1) != 0) ||
 										(cap == 1 && (appData.gearSurface & 2) != 0)) {
-										tempA *= EvaluateGearMagnitude ((cap == 0 ? gearOutList : gearInList) [i] , height);
+										outerScale *= EvaluateGearMagnitude ((cap == 0 ? gearOutList : gearInList) [i] , height);
 									}
-									var tempX3 = (tempA * X) + 0.5f;
-									var tempZ3 = (tempA * Z) + 0.5f;
-									var tempX4 = 0.0f;
-									var tempZ4 = 0.0f;
+									var outerU = (outerScale * X) + 0.5f;
+									var outerV = (outerScale * Z) + 0.5f;
+									var innerU = 0.0f;
+									var innerV = 0.0f;
 									// Cap UVs are planar: a disc of radius 0.5 around (0.5, 0.5),
 									// with the inner edge scaled by its radius ratio. With a zero
 									// outer radius the inner UV stays at 0, which avoids a divide
 									// by zero.
 									if (tempRadius > 0.0f) {
-										var tempA2 = tempRadius2 / tempRadius / 2.0f;
+										var innerScale = tempRadius2 / tempRadius / 2.0f;
 										if ((cap == 1 && (appData.gearSurface & 1) != 0) ||
 											(cap == 0 && (appData.gearSurface & 2) != 0)) {
-											tempA2 *= gearInList [i];
+											innerScale *= gearInList [i];
 										}
-										tempX4 = (tempA2 * X2) + 0.5f;
-										tempZ4 = (tempA2 * Z2) + 0.5f;
+										innerU = (innerScale * X2) + 0.5f;
+										innerV = (innerScale * Z2) + 0.5f;
 									}
 
-									var tempUVX1 = tempX3;
-									var tempUVX2 = tempX4;
+									var unflippedOuterU = outerU;
+									var unflippedInnerU = innerU;
 									if ((end == 0 && cap == 0) || (end != 0 && cap == 1)) {
-										tempX3 = 1.0f - tempX3;
-										tempX4 = 1.0f - tempX4;
+										outerU = 1.0f - outerU;
+										innerU = 1.0f - innerU;
 									}
 
-									var uv1 = tempX3;
-									var uvTemp2 = tempX4;
-									var uv11 = tempZ3;
-									var uv22 = tempZ4;
-									uv1 /= 4.0f;
-									uvTemp2 /= 4.0f;
+									var atlasOuterU = outerU;
+									var atlasInnerU = innerU;
+									var atlasOuterV = outerV;
+									var atlasInnerV = innerV;
+									atlasOuterU /= 4.0f;
+									atlasInnerU /= 4.0f;
 									// Atlas placement: outer caps at u 0..0.25 (bottom) or
 									// 0.25..0.5 (top) and v 0.5..0.75; inner caps move 0.5 to the
 									// right.
-									uv11 = (uv11 / 4.0f) + 0.5f;
-									uv22 = (uv22 / 4.0f) + 0.5f;
+									atlasOuterV = (atlasOuterV / 4.0f) + 0.5f;
+									atlasInnerV = (atlasInnerV / 4.0f) + 0.5f;
 
 									if (cap == 1) {
-										uv1 += 0.5f;
-										uvTemp2 += 0.5f;
+										atlasOuterU += 0.5f;
+										atlasInnerU += 0.5f;
 									}
 									if (end == 1) {
-										uv1 += 0.25f;
-										uvTemp2 += 0.25f;
+										atlasOuterU += 0.25f;
+										atlasInnerU += 0.25f;
 									}
 
-									uv.Add(GetUvPosition(uv1 , uv11));
-									uv.Add(GetUvPosition(uvTemp2 , uv22));
+									uv.Add(GetUvPosition(atlasOuterU , atlasOuterV));
+									uv.Add(GetUvPosition(atlasInnerU , atlasInnerV));
 									if (appData.uvSet == 2) {
-										tempX3 = tempUVX1;
-										tempX4 = tempUVX2;
+										outerU = unflippedOuterU;
+										innerU = unflippedInnerU;
 									}
-									uv2.Add(GetUvPosition(tempX3 , tempZ3));
-									uv2.Add(GetUvPosition(tempX4 , tempZ4));
+									uv2.Add(GetUvPosition(outerU , outerV));
+									uv2.Add(GetUvPosition(innerU , innerV));
 								}
 							}
 							var triangleStart = triangleList.Count - 1;
@@ -1888,46 +1888,46 @@ namespace LorvoNor.TubeCreator
 								vertexList.Add (GetVertexPosition (tempX , tempH , tempZ));
 								vertexList.Add (GetVertexPosition (tempX2 , tempH , tempZ2));
 								if (meshPass) {
-									// tt is the largest outer radius along the height; section u
-									// is scaled by it so the widest row fills 0..1.
-									var tt = 0.0f;
+									// The largest outer radius along the height; section u is scaled
+									// by it so the widest row fills 0..1.
+									var maxRadius = 0.0f;
 									for (int j = 0; j <= adjDivisionHeight; j++) {
 										var s = appData.radius * EvaluateCurve (adjHeightOutList [j]);
 										if ((appData.gearSurface & 1) != 0) {
 											s *= EvaluateGearMagnitude (gearOutList [i] , adjHeightOutList [j]);
 										}
-										if (s > tt) {
-											tt = s;
+										if (s > maxRadius) {
+											maxRadius = s;
 										}
 									}
-									var tempS = 0.5f;
-									var tempT2 = 0.5f;
-									if (tt != 0) {
+									var outerU = 0.5f;
+									var innerU = 0.5f;
+									if (maxRadius != 0) {
 										if (tempR > 0) {
 											if (i == 0) {
-												tempS += tempR3 / tt / 2.0f;
+												outerU += tempR3 / maxRadius / 2.0f;
 											} else {
-												tempS -= tempR3 / tt / 2.0f;
+												outerU -= tempR3 / maxRadius / 2.0f;
 											}
 										}
 										if (tempR > 0) {
 											if (i == 0) {
-												tempT2 += tempR4 / tt / 2.0f;
+												innerU += tempR4 / maxRadius / 2.0f;
 											} else {
-												tempT2 -= tempR4 / tt / 2.0f;
+												innerU -= tempR4 / maxRadius / 2.0f;
 											}
 										}
 									}
-									var tempU = (adjHeightInOutList [row]);
-									uv2.Add (GetUvPosition (tempS , tempU));
-									uv2.Add (GetUvPosition (tempT2 , tempU));
+									var uvHeight = (adjHeightInOutList [row]);
+									uv2.Add (GetUvPosition (outerU , uvHeight));
+									uv2.Add (GetUvPosition (innerU , uvHeight));
 									if (appData.uvSet == 0) {
-										tempS = (tempS / 2.0f) + 0.5f;
-										tempT2 = (tempT2 / 2.0f) + 0.5f;
-										tempU = (tempU / 4.0f) + 0.75f;
+										outerU = (outerU / 2.0f) + 0.5f;
+										innerU = (innerU / 2.0f) + 0.5f;
+										uvHeight = (uvHeight / 4.0f) + 0.75f;
 									}
-									uv.Add (GetUvPosition (tempS , tempU));
-									uv.Add (GetUvPosition (tempT2 , tempU));
+									uv.Add (GetUvPosition (outerU , uvHeight));
+									uv.Add (GetUvPosition (innerU , uvHeight));
 								}
 							}
 							// From the second height on, each step has added 4 vertices: (outer,
