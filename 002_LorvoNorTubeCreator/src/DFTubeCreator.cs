@@ -122,9 +122,6 @@ namespace LorvoNor.TubeCreator
 			} else {
 				if (appStatus.isPlaying == true) {
 					appStatus.isPlaying = false;
-					if (!EditorApplication.isPlaying) {
-						appStatus.isPlaying = false;
-					}
 					appStatus.isPreview = true;
 					appStatus.isEditStart = true;
 				}
@@ -345,8 +342,6 @@ namespace LorvoNor.TubeCreator
 					EditorGUI.indentLevel++;
 					EditorGUILayout.BeginHorizontal ();
 					bendAngle = EditorGUILayout.FloatField ("Angle" , appData.bendAngle);
-					EditorGUI.indentLevel -=2;
-					EditorGUI.indentLevel +=2;
 					EditorGUILayout.EndHorizontal ();
 					bendDirection = EditorGUILayout.Slider ("Direction" , appData.bendDirection , 0 , 360);
 					EditorGUI.indentLevel--;
