@@ -405,7 +405,7 @@ namespace LorvoNor.TubeCreator
 		/// <param name="ul">upper left vertex on the cube</param>
 		/// <param name="ur">upper right vertex on the cube</param>
 		/// <param name="thickness">collider thickness</param>
-		/// <param name="size">0:as is, 1:longer, 2:shorter</param>
+		/// <param name="size">0:large (longer edge), 1:medium (average edge), 2:small (shorter edge)</param>
 		/// <param name="minSizeSqr">minimum squared size of collider to make it</param>
 		/// <param name="physicMaterial">physic material of collider</param>
 		public static GameObject MakeColliderObject(
@@ -418,18 +418,18 @@ namespace LorvoNor.TubeCreator
 			Vector3 dirDown = dl - dr;
 			Vector3 dirUp = ul - ur;
 			// The edges are taken as dl-dr and ul-ur, so averaging them gives the mean bottom/top
-			// direction for the "longer" mode.
+			// direction for the medium size.
 			Vector3 center1 = (dirDown + dirUp) / 2.0f;
 			Vector3 dir1;
-			if (size == 1) {	// longer
+			if (size == 1) {	// medium
 				dir1 = center1;
-			} else if (size == 2) {	// shorter
+			} else if (size == 2) {	// small
 				if (dirDown.sqrMagnitude < dirUp.sqrMagnitude) {
 					dir1 = dirDown;
 				} else {
 					dir1 = dirUp;
 				}
-			} else {	// as is
+			} else {	// large
 				if (dirDown.sqrMagnitude > dirUp.sqrMagnitude) {
 					dir1 = dirDown;
 				} else {
@@ -441,15 +441,15 @@ namespace LorvoNor.TubeCreator
 			Vector3 dirRight = ur - dr;
 			Vector3 center2 = (dirLeft + dirRight) / 2.0f;
 			Vector3 dir2;
-			if (size == 1) {	// longer
+			if (size == 1) {	// medium
 				dir2 = center2;
-			} else if (size == 2) {	// shorter
+			} else if (size == 2) {	// small
 				if (dirLeft.sqrMagnitude < dirRight.sqrMagnitude) {
 					dir2 = dirLeft;
 				} else {
 					dir2 = dirRight;
 				}
-			} else {	// as is
+			} else {	// large
 				if (dirLeft.sqrMagnitude > dirRight.sqrMagnitude) {
 					dir2 = dirLeft;
 				} else {
